@@ -21,6 +21,7 @@ namespace SERVICE_CONTROL
         public bool CheckWindowsService(string SERVICE_NAME)
         {
             bool bExistServices = false;
+            _ServiceRunning = false;
             // Any failure while listing services is swallowed, so the method then reports the
             // service as absent.
             try
@@ -28,17 +29,13 @@ namespace SERVICE_CONTROL
                 System.ServiceProcess.ServiceController[] Services = System.ServiceProcess.ServiceController.GetServices();
                 foreach (System.ServiceProcess.ServiceController Service in Services)
                 {
-                    // Matches on DisplayName, while StartService and StopService pass the name to
-                    // ServiceController, which also accepts the service name; callers must pass a
-                    // value valid for both.
-                    if (Service.DisplayName == SERVICE_NAME)
+                    // Matches the service name or DisplayName, as ServiceController does for
+                    // StartService and StopService.
+                    if (Service.ServiceName == SERVICE_NAME || Service.DisplayName == SERVICE_NAME)
                     {
                         bExistServices = true;
                         if (Service.Status == ServiceControllerStatus.Running)
                         {
-                            // _ServiceRunning is only ever set to true, never reset, so once a
-                            // running service is seen IsServiceRunning stays true for this
-                            // instance.
                             _ServiceRunning = true;
                         }
                         break;
