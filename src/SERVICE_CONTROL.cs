@@ -22,8 +22,6 @@ namespace SERVICE_CONTROL
         {
             bool bExistServices = false;
             _ServiceRunning = false;
-            // Any failure while listing services is swallowed, so the method then reports the
-            // service as absent.
             try
             {
                 System.ServiceProcess.ServiceController[] Services = System.ServiceProcess.ServiceController.GetServices();
@@ -42,8 +40,9 @@ namespace SERVICE_CONTROL
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
+                MessageBox.Show(e.Message, "Fail to Check the Service : \n" + SERVICE_NAME);
             }
 
             return bExistServices;
@@ -109,12 +108,14 @@ namespace SERVICE_CONTROL
             IDictionary hashtable = new Hashtable();
             try
             {
-                AssemblyInstaller Installer = new AssemblyInstaller(SERVICE_FILE_PATH, null);
-                // A fresh install context keeps options from earlier runs from applying to this
-                // assembly.
-                Installer.UseNewContext = true;
-                Installer.Install(hashtable);
-                Installer.Commit(hashtable);
+                using (AssemblyInstaller Installer = new AssemblyInstaller(SERVICE_FILE_PATH, null))
+                {
+                    // A fresh install context keeps options from earlier runs from applying to this
+                    // assembly.
+                    Installer.UseNewContext = true;
+                    Installer.Install(hashtable);
+                    Installer.Commit(hashtable);
+                }
 
                 // DesktopInteract can only be changed once the service is registered, so this step
                 // must follow Commit.
@@ -150,9 +151,11 @@ namespace SERVICE_CONTROL
             IDictionary hashtable = new Hashtable();
             try
             {
-                AssemblyInstaller Installer = new AssemblyInstaller(SERVICE_FILE_PATH, null);
-                Installer.UseNewContext = true;
-                Installer.Uninstall(hashtable);
+                using (AssemblyInstaller Installer = new AssemblyInstaller(SERVICE_FILE_PATH, null))
+                {
+                    Installer.UseNewContext = true;
+                    Installer.Uninstall(hashtable);
+                }
                 return true;
             }
             catch (Exception e)

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace System.Configuration.Install
 {
-    public class Installer
+    public class Installer : Component
     {
         public List<Installer> Installers { get; } = new List<Installer>();
 
