@@ -126,10 +126,10 @@ namespace SERVICE_CONTROL
                 string escapedName = (SERVICE_NAME ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
                 using (ManagementObject Service = new ManagementObject("Win32_Service.Name='" + escapedName + "'"))
                 {
-                    using (ManagementBaseObject outParams = Service.GetMethodParameters("Change"))
+                    using (ManagementBaseObject inParams = Service.GetMethodParameters("Change"))
                     {
-                        outParams["DesktopInteract"] = true;
-                        Service.InvokeMethod("Change", outParams, null);
+                        inParams["DesktopInteract"] = true;
+                        Service.InvokeMethod("Change", inParams, null);
                     }
                 }
 
